@@ -178,16 +178,15 @@ namespace AutoUSBBackUp
         /// </summary>
         void DirectoryCopy(string sourceDirName, string destDirName, bool copySubDirs)
         {
-            // Get the subdirectories for the specified directory.
             System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(sourceDirName);
-            // Called before the Exists check, so a missing source throws from GetDirectories
-            // rather than the explicit exception below.
-            System.IO.DirectoryInfo[] dirs = dir.GetDirectories();
 
             if (!dir.Exists)
             {
                 throw new System.IO.DirectoryNotFoundException("Source directory does not exist or could not be found: " + sourceDirName);
             }
+
+            // Get the subdirectories for the specified directory.
+            System.IO.DirectoryInfo[] dirs = dir.GetDirectories();
 
             // If the destination directory doesn't exist, create it. 
             if (!System.IO.Directory.Exists(destDirName))
