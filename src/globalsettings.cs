@@ -86,16 +86,17 @@ namespace AutoUSBBackUp
             try
             {
                 XmlSerializer mySerializer = new XmlSerializer(typeof(globalsettings));
-                FileStream myFileStream = new FileStream(this.filename, FileMode.Open);
-                // Deserializing calls the private constructor again, which itself calls Read on
-                // the same file.
-                globalsettings myObject = mySerializer.Deserialize(myFileStream) as globalsettings;
-                // Replaces the collection object, so bindings must be set after Instance exists,
-                // as done in Window_Loaded.
-                this.DirList = myObject.DirList;
-                this.BackUpDirName = myObject.BackUpDirName;
-                this.StickName = myObject.StickName;
-                myFileStream.Close();
+                using (FileStream myFileStream = new FileStream(this.filename, FileMode.Open))
+                {
+                    // Deserializing calls the private constructor again, which itself calls Read on
+                    // the same file.
+                    globalsettings myObject = mySerializer.Deserialize(myFileStream) as globalsettings;
+                    // Replaces the collection object, so bindings must be set after Instance exists,
+                    // as done in Window_Loaded.
+                    this.DirList = myObject.DirList;
+                    this.BackUpDirName = myObject.BackUpDirName;
+                    this.StickName = myObject.StickName;
+                }
             }
             catch (Exception)
             {

@@ -57,6 +57,8 @@ namespace AutoUSBBackUp.Tests
             Assert.Equal("SICHERUNG", settings.StickName);
             Assert.Equal("Backup", settings.BackUpDirName);
             Assert.Equal(new[] { @"C:\Daten\Docs" }, settings.DirList);
+            globalsettings.Save();
+            Assert.Contains("<StickName>SICHERUNG</StickName>", File.ReadAllText("settings.xml"));
         }
     }
 }
