@@ -21,7 +21,7 @@ namespace AutoUSBBackUp
        /// Polls WMI every second for removable-drive (DriveType 2) creations, modifications and
        /// deletions.
        /// </summary>
-       ManagementEventWatcher w = new ManagementEventWatcher(new WqlEventQuery(QUERY));
+       ManagementEventWatcher usbWatcher = new ManagementEventWatcher(new WqlEventQuery(QUERY));
         const string QUERY = "select * from __InstanceOperationEvent within 1 where TargetInstance isa 'Win32_LogicalDisk' and ( TargetInstance.DriveType=2)";
 
         public MainWindow()
@@ -73,13 +73,13 @@ namespace AutoUSBBackUp
         {
             logging.Log("Überwachung der USB Anschlüsse gestartet");
 
-            w.EventArrived += new EventArrivedEventHandler(OnWMIEvent);
-            w.Start();
+            usbWatcher.EventArrived += new EventArrivedEventHandler(OnWMIEvent);
+            usbWatcher.Start();
         }
 
         void StopUSBWatcher()
         {
-            w.Stop();
+            usbWatcher.Stop();
         }
 
         /// <summary>
