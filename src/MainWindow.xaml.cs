@@ -169,7 +169,6 @@ namespace AutoUSBBackUp
                 }
             }
             Log("kopieren beendet!!!");
-            return;
         }
 
         /// <summary>
